@@ -42,7 +42,17 @@ namespace update_mitavan
         /// <summary>结束正在运行的主程序 quickto.exe</summary>
         public static void CloseMitavan()
         {
-            foreach (Process p in Process.GetProcessesByName("quickto"))
+            List<Process> ps = new List<Process>(Process.GetProcessesByName("quickto"));
+            //Mono 下主程序由 mono-sgen 运行，从命令行找出 quickto.exe
+            foreach (Process p in Process.GetProcessesByName("mono-sgen"))
+            {
+                string cmdline = "/proc/" + p.Id + "/cmdline";
+                if (File.Exists(cmdline) && Array.Exists(File.ReadAllText(cmdline).Split('\0'), a => Path.GetFileName(a) == "quickto.exe"))
+                {
+                    ps.Add(p);
+                }
+            }
+            foreach (Process p in ps)
             {
                 p.Kill();
                 p.WaitForExit();
