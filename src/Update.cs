@@ -207,6 +207,17 @@ namespace update_mitavan
         #region 事件
         void wc_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            if (e.Error != null || e.Cancelled)//下载失败：不报成功，不保存新版本
+            {
+                positionMiddle();
+                lbl_white.Visible = false;
+                lbl_progress.Visible = false;
+                lbl_icon.Image = Resources.icon_error;
+                lbl_status.Text = "更新失败.请检查网络。";
+                EventReg();
+                wc.Dispose();
+                return;
+            }
             task();
         }
         void wc_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)

@@ -158,6 +158,19 @@ public class UpdateTests : IDisposable
     }
 
     [Fact]
+    public void UpdateWithFailedDownloadSaysSoAndKeepsVersion()
+    {
+        Serve(Xml("2.0", "<item type=\"1\" content=\"1\" path=\"" + Resources.www + "missing.exe\" name=\"quickto.exe\" />"));
+        using (Update f = Open())
+        {
+            Call(f, "lbl_update_Click");
+            Pump(() => !Get<Label>(f, "lbl_progress").Visible);
+            Assert.Equal("更新失败.请检查网络。", Get<Label>(f, "lbl_status").Text);
+        }
+        Assert.Equal("1.0.0", Settings.Default.version);
+    }
+
+    [Fact]
     public void WindowRegionHasRoundCorners()
     {
         using (Update f = Open())
