@@ -151,7 +151,7 @@ namespace update_mitavan
         #region 递归执行任务
         private void task()
         {
-            bool f = true;
+            bool finished = true;
             if (ils.Count > 0)
             {
                 foreach (Item i in ils)
@@ -164,14 +164,14 @@ namespace update_mitavan
                         {
                             continue;
                         }
-                        f = false;
+                        finished = false;
                         wc.DownloadFileAsync(new Uri(i.Path), target);
                         ils.Remove(i);
                         break;
                     }
                 }
             }
-            if (f)//任务完成
+            if (finished)//任务完成
             {
                 positionMiddle();
                 lbl_white.Visible = false;
