@@ -207,7 +207,7 @@ namespace update_mitavan
         #region 事件
         void wc_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
-            if (e.Error != null || e.Cancelled)//下载失败：不报成功，不保存新版本
+            if (e.Error != null || e.Cancelled)//下载失败或被取消
             {
                 positionMiddle();
                 lbl_white.Visible = false;
@@ -296,7 +296,7 @@ namespace update_mitavan
             Graphics page = e.Graphics; //声明GDI+绘图平面
             Region pageRegion = this.Region; //当前绘图使用的Region
 
-            GdiUtil.FillRoundRectangle(page, this.ClientRectangle, ref pageRegion);//绘一矩形，颜色为窗体底色graphics
+            GdiUtil.FillRoundRectangle(page, this.ClientRectangle, ref pageRegion);//绘一矩形，颜色为窗体底色
 
             //启用指定的区域
             this.Region = pageRegion;
